@@ -1593,6 +1593,24 @@ namespace Dorvodor.Rp1210Api
         }
 
         /// <summary>
+        /// Get a list of devices that this vendor API supports.
+        /// </summary>
+        /// <returns>An array of Device objects.</returns>
+        public Device[] GetSupportedDevicesList()
+        {
+            return this.supportedDevices.ToArray();
+        }
+
+        /// <summary>
+        /// Get a list of protocols that this vendor API supports.
+        /// </summary>
+        /// <returns>An array of Protocol objects.</returns>
+        public Protocol[] GetSupportedProtocolsList()
+        {
+            return this.supportedProtocols.ToArray();
+        }
+
+        /// <summary>
         /// Removes the device from the vendor API supported device list.
         /// </summary>
         /// <param name="device">Device to be removed from the API supported device list.</param>
