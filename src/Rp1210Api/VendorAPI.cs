@@ -228,12 +228,13 @@ namespace Dorvodor.Rp1210Api
             // GetConfigs fills supportedDevices, which Initialize requires to be non-empty. Its
             // result replaces any error left by ReadDataFromVendorIni. A non-numeric device or
             // protocol id throws FormatException out of the constructor.
-            this.lastError = this.GetConfigs();
-            if (this.lastError != RP1210ErrorCodes.NO_ERRORS)
+            RP1210ErrorCodes configError = this.GetConfigs();
+            if (configError != RP1210ErrorCodes.NO_ERRORS)
             {
                 // Close clears both lists and resets the members, so a later Initialize on this
-                // instance stops at the empty device check.
+                // instance stops at the empty device check. The error is kept past the reset.
                 this.Close();
+                this.lastError = configError;
             }
         }
 
@@ -833,7 +834,7 @@ namespace Dorvodor.Rp1210Api
                 // Marshal the list of configuration structures that will be sent to the adapter in this command.
                 System.Runtime.InteropServices.Marshal.StructureToPtr(
                     List[x],
-                    new IntPtr(firstParam.ToInt32() + (x * sConfigSize)),
+                    IntPtr.Add(firstParam, x * sConfigSize),
                     true);
             }
 
@@ -867,7 +868,7 @@ namespace Dorvodor.Rp1210Api
                 for (int x = 0; x < List.Length; x++)
                 {
                     List[x] = (Config)System.Runtime.InteropServices.Marshal.PtrToStructure(
-                        new IntPtr(firstParam.ToInt32() + (x * sConfigSize)),
+                        IntPtr.Add(firstParam, x * sConfigSize),
                         typeof(Config));
                 }
             }
