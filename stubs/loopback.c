@@ -2,7 +2,8 @@
  * Stand-in for an RP1210 adapter and its vendor driver: a loopback adapter, the driver of the
  * vendor "loopback", built as <Windows folder>/System32/loopback.dll. A message a client sends
  * comes back, in the RP1210 receive layout, to every client connected on that device and
- * protocol, the sender included; the bus statistics count them.
+ * protocol, the sender included unless its echo is off, and no client whose receive is off; the
+ * bus statistics count them.
  */
 #include <stdint.h>
 #include <string.h>
@@ -23,6 +24,9 @@
 #define CAN_TX_OK 0x0D
 #define CAN_RX_OK 0x0E
 
+#define ECHO_TRANSMITTED_MESSAGES 16
+#define SET_MESSAGE_RECEIVE 18
+
 #define MAX_CLIENTS 16
 #define MAX_WAITING 64
 #define MAX_MESSAGE 1796
@@ -40,6 +44,8 @@ struct Client
     int connected;
     short device;
     int j1939;
+    int echo;
+    int receiving;
     int first;
     int waiting;
     struct Message messages[MAX_WAITING];
@@ -107,6 +113,8 @@ short RP1210_ClientConnect(unsigned int hwndClient, short nDeviceID, const char 
             clients[id].connected = 1;
             clients[id].device = nDeviceID;
             clients[id].j1939 = j1939;
+            clients[id].echo = 1;
+            clients[id].receiving = 1;
             return id;
         }
     }
@@ -161,7 +169,8 @@ short RP1210_SendMessage(short nClientID, const unsigned char *fpchClientMessage
         struct Client *client = &clients[i];
         struct Message *message;
 
-        if (!client->connected || client->device != sender->device || client->j1939 != sender->j1939 || client->waiting == MAX_WAITING)
+        if (!client->connected || client->device != sender->device || client->j1939 != sender->j1939 || client->waiting == MAX_WAITING
+            || !client->receiving || (client == sender && !client->echo))
         {
             continue;
         }
@@ -207,10 +216,29 @@ short RP1210_ReadMessage(short nClientID, unsigned char *fpchAPIMessage, short n
     return message->length;
 }
 
-/* Accepts every command of a connected client. */
+/*
+ * Accepts every command of a connected client; echo of transmitted messages and message receive
+ * take their first byte, 1 on and 0 off.
+ */
 short RP1210_SendCommand(short nCommandNumber, short nClientID, unsigned char *fpchClientCommand, short nMessageSize)
 {
-    return FindClient(nClientID) == NULL ? ERR_INVALID_CLIENT_ID : 0;
+    struct Client *client = FindClient(nClientID);
+
+    if (client == NULL)
+    {
+        return ERR_INVALID_CLIENT_ID;
+    }
+
+    if (nCommandNumber == ECHO_TRANSMITTED_MESSAGES && nMessageSize > 0)
+    {
+        client->echo = fpchClientCommand[0];
+    }
+    else if (nCommandNumber == SET_MESSAGE_RECEIVE && nMessageSize > 0)
+    {
+        client->receiving = fpchClientCommand[0];
+    }
+
+    return 0;
 }
 
 /* Gives the driver's and the RP1210 API's major and minor versions. */

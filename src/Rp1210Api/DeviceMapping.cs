@@ -203,7 +203,7 @@ namespace Dorvodor.Rp1210Api
         // common values used for windows mode and non-blocking
         NullWindow = 0,
         /// <summary>
-        /// Many names in this enum share a value, for example NonBlocking, Raw, EchoOn and
+        /// Many names in this enum share a value, for example NonBlocking, Raw, EchoOff and
         /// BAUD_9600 are all 0. Converting a number back to a name is therefore ambiguous.
         /// </summary>
         NonBlocking = 0,
@@ -227,11 +227,11 @@ namespace Dorvodor.Rp1210Api
         MaxGetErrorMessageLength = 81,
         
         // RP1210_Echo_TransmittedMessages constants
-        EchoOn  = 0,
-        EchoOff = 1, 
+        EchoOn  = 1,
+        EchoOff = 0, 
         // RP1210_Set_Message_Receive constants
-        ReceiveOn     = 0,
-        ReceiveOff    = 1, 
+        ReceiveOn     = 1,
+        ReceiveOff    = 0, 
         // RP1210_Set_Message_Filter constants
         FilterPGN         = 0x01,
         FilterPriority    = 0x02,

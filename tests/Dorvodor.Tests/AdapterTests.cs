@@ -12,7 +12,8 @@ namespace Dorvodor.Tests
     {
         /// <summary>
         /// A message sent on a device and protocol reaches every client on them, formatted on
-        /// reading; a client on another protocol gets nothing.
+        /// reading; a client on another protocol gets nothing, nor the sender with echo off or a
+        /// client with receive off.
         /// </summary>
         [Fact]
         public void SendsAndReadsMessages()
@@ -37,7 +38,16 @@ namespace Dorvodor.Tests
             Assert.Equal(0, vendor.RP1210_SendMessage(sSender, new byte[] { 0, 0xEA, 0, 6, 0xF9, 0 }, 6, 0, 0));
             Assert.Equal(10, vendor.RP1210_ReadMessage(sListener, byMsg, 64, 0));
             Assert.Equal(0xF9, byMsg[8]);
+            Assert.Equal(10, vendor.RP1210_ReadMessage(sSender, byMsg, 64, 0));
 
+            vendor.RP1210_SendCommand((short)Commands.RP1210_Echo_Transmitted_Messages, sSender, new byte[] { (byte)RP1210Constants.EchoOff }, 1);
+            vendor.RP1210_SendCommand((short)Commands.RP1210_Set_Message_Receive, sListener, new byte[] { (byte)RP1210Constants.ReceiveOff }, 1);
+            vendor.RP1210_SendMessage(sSender, new byte[] { 0, 0xEA, 0, 6, 0xF9, 0 }, 6, 0, 0);
+            Assert.Equal(0, vendor.RP1210_ReadMessage(sSender, byMsg, 64, 0) + vendor.RP1210_ReadMessage(sListener, byMsg, 64, 0));
+            vendor.RP1210_SendCommand((short)Commands.RP1210_Echo_Transmitted_Messages, sSender, new byte[] { (byte)RP1210Constants.EchoOn }, 1);
+            vendor.RP1210_SendCommand((short)Commands.RP1210_Set_Message_Receive, sListener, new byte[] { (byte)RP1210Constants.ReceiveOn }, 1);
+            vendor.RP1210_SendMessage(sSender, new byte[] { 0, 0xEA, 0, 6, 0xF9, 0 }, 6, 0, 0);
+            Assert.Equal(20, vendor.RP1210_ReadMessage(sSender, byMsg, 64, 0) + vendor.RP1210_ReadMessage(sListener, byMsg, 64, 0));
             Assert.Equal(0, vendor.RP1210_SendCommand((short)Commands.RP1210_Set_All_Filters_States_to_Pass, sSender, new byte[0], 0));
             Assert.Equal(0, vendor.RP1210_ClientDisconnect(sSender));
             Assert.Equal(0, vendor.RP1210_ClientDisconnect(sListener));
