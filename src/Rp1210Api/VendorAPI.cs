@@ -802,6 +802,12 @@ namespace Dorvodor.Rp1210Api
                 VendorAPI.FreeLibrary(this.hDLL);
             }
 
+            // Disposing lib frees the DLL that Initialize loaded.
+            if (this.lib != null)
+            {
+                this.lib.Dispose();
+            }
+
             // file, vendorName and the debug settings are not reset here, so the instance keeps
             // them after Close.
             this.InitDataMembers();
@@ -850,33 +856,38 @@ namespace Dorvodor.Rp1210Api
             // Marshal the structure to unmanaged memory.
             System.Runtime.InteropServices.Marshal.StructureToPtr(loadedConfigList, secondParam, true);
 
-            // The driver gets a pointer to the ConfigList header as its first parameter and zero
-            // as the second. It reaches the Config array through ListPtr.
-            returnValue = this.rp1210_Ioctl.Invoke(hwndClient, ioctlID, secondParam, IntPtr.Zero);
-
-            // Look to see if values were stored in the Config structures and save them.
-            if (returnValue == 0)
+            try
             {
-                ConfigList returnedConfigList =
-                    (ConfigList)System.Runtime.InteropServices.Marshal.PtrToStructure(
-                        secondParam,
-                        typeof(ConfigList));
+                // The driver gets a pointer to the ConfigList header as its first parameter and zero
+                // as the second. It reaches the Config array through ListPtr.
+                returnValue = this.rp1210_Ioctl.Invoke(hwndClient, ioctlID, secondParam, IntPtr.Zero);
 
-                // Entries are copied back only on success, so values the driver wrote into the
-                // unmanaged array replace the caller's elements. On failure, List keeps what the
-                // caller passed in.
-                for (int x = 0; x < List.Length; x++)
+                // Look to see if values were stored in the Config structures and save them.
+                if (returnValue == 0)
                 {
-                    List[x] = (Config)System.Runtime.InteropServices.Marshal.PtrToStructure(
-                        IntPtr.Add(firstParam, x * sConfigSize),
-                        typeof(Config));
+                    ConfigList returnedConfigList =
+                        (ConfigList)System.Runtime.InteropServices.Marshal.PtrToStructure(
+                            secondParam,
+                            typeof(ConfigList));
+
+                    // Entries are copied back only on success, so values the driver wrote into the
+                    // unmanaged array replace the caller's elements. On failure, List keeps what the
+                    // caller passed in.
+                    for (int x = 0; x < List.Length; x++)
+                    {
+                        List[x] = (Config)System.Runtime.InteropServices.Marshal.PtrToStructure(
+                            IntPtr.Add(firstParam, x * sConfigSize),
+                            typeof(Config));
+                    }
                 }
             }
-
-            // Free global memory used to marshal data to the I/O control function.
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(firstParam);
-            // Both blocks are freed after the copy-back, whatever the driver returned.
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(secondParam);
+            finally
+            {
+                // Free global memory used to marshal data to the I/O control function.
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(firstParam);
+                // Both blocks are freed whatever the driver returned, and when the call throws.
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(secondParam);
+            }
 
             return returnValue;
         }
@@ -909,6 +920,7 @@ namespace Dorvodor.Rp1210Api
             this.rp1210_SendMessage = null;
             this.rp1210_ReadMessage = null;
             this.rp1210_SendCommand = null;
+            this.rp1210_Ioctl = null;
             this.rp1210_ReadVersion = null;
             this.rp1210_GetErrorMsg = null;
             this.rp1210_GetHardwareStatus = null;
@@ -990,7 +1002,7 @@ namespace Dorvodor.Rp1210Api
             {
                 try
                 {
-                    uint.TryParse(strbBuffer.ToString(), out timeStampWeight);
+                    this.timeStampWeight = uint.Parse(strbBuffer.ToString());
                 }
                 catch (OverflowException)
                 {
@@ -1204,13 +1216,13 @@ namespace Dorvodor.Rp1210Api
                     protocolString = string.Empty;
                 }
 
+                // The list is reused across protocols, so a protocol without this key gets none.
+                protocolDevices.Clear();
+
                 // To track all available devices for a specific protocol.
                 if (VendorAPI.GetPrivateProfileString("ProtocolInformation" + protocolId, "Devices", string.Empty, strbBuffer, (uint)strbBuffer.Capacity, this.IniFile) > 0)
                 {
                     string[] protocolDeviceID = strbBuffer.ToString().Split(',');
-
-                    // The list is reused across protocols and cleared only when this key is found.
-                    protocolDevices.Clear();
 
                     foreach (string deviceId in protocolDeviceID)
                     {
