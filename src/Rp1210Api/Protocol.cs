@@ -18,14 +18,14 @@ namespace Dorvodor.Rp1210Api
         /// <summary>
         /// A detailed textual description of the protocol as defined in the RP1210x.ini file.
         /// </summary>
-        private string decsription;
+        private string description;
 
         /// <summary>
         /// A detailed textual description of the protocol as defined in the RP1210x.ini file.
         /// </summary>
         public string Description
         {
-            get { return decsription; }
+            get { return description; }
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace Dorvodor.Rp1210Api
             // Upper-casing lets the checks below match "can" or "vpw" regardless of how the INI
             // file spells them. A null protocol string throws here.
             this.protocolString = _protocolString.ToUpper();
-            this.decsription = _description;
+            this.description = _description;
             
             // AddRange throws on a null array, so callers must pass an empty array when there are
             // no devices.
@@ -164,7 +164,7 @@ namespace Dorvodor.Rp1210Api
         /// <returns>A string representation of this Protocol object</returns>
         public override string ToString()
         {
-            return decsription;
+            return description;
         }
 
     }
