@@ -138,7 +138,7 @@ namespace Dorvodor.Rp1210Api
         /// <summary>
         /// Maximum number of RTS/CTS sessions.
         /// </summary>
-        private byte RtcCtsSessions;
+        private byte rtsCtsSessions;
 
         /// <summary>
         /// Weight applied for timestamping received messages.
@@ -686,7 +686,7 @@ namespace Dorvodor.Rp1210Api
         /// </summary>
         public byte RtsCtsSessions
         {
-            get { return this.RtcCtsSessions; }
+            get { return this.rtsCtsSessions; }
         }
 
         /// <summary>
@@ -905,7 +905,7 @@ namespace Dorvodor.Rp1210Api
             this.version = string.Empty;
             this.autoDetectCapable = string.Empty;
             this.timeStampWeight = 1;
-            this.RtcCtsSessions = 0;
+            this.rtsCtsSessions = 0;
             this.initialized = false;
             this.messageStringId = 0;
             this.errorStringId = 0;
@@ -1344,8 +1344,7 @@ namespace Dorvodor.Rp1210Api
             {
                 // byte.Parse accepts 0 to 255. A non-numeric value or a larger number throws out
                 // of the constructor. A missing key reads as 1.
-                byte rtcCtsSessions = byte.Parse(strbBuffer.ToString());
-                this.RtcCtsSessions = rtcCtsSessions;
+                this.rtsCtsSessions = byte.Parse(strbBuffer.ToString());
             }
 
             strbBuffer.Length = 0;
