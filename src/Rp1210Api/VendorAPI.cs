@@ -539,7 +539,7 @@ namespace Dorvodor.Rp1210Api
                         if (File.Exists(this.IniPath))
                         {
                             StringBuilder strbValue = new StringBuilder();
-                            strbValue.Append(this.debugMode).ToString();
+                            strbValue.Append(this.debugMode);
 
                             FileInfo fileInfo = new FileInfo(this.DebugIniPath);
                             fileInfo.IsReadOnly = false;
@@ -957,25 +957,25 @@ namespace Dorvodor.Rp1210Api
 
             if (string.IsNullOrEmpty(this.file))
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_VENDOR_FILE_NOT_PROVIDED);
+                return this.lastError = RP1210ErrorCodes.API_VENDOR_FILE_NOT_PROVIDED;
             }
 
             // The DLL is expected in System32 and the ini directly in the Windows directory. Both
             // are checked before any load attempt.
             if (!File.Exists(Path.Combine(Path.Combine(Environment.GetEnvironmentVariable("SystemRoot"), "System32"), this.ApiFile)))
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_VENDOR_DLL_NOT_FOUND);
+                return this.lastError = RP1210ErrorCodes.API_VENDOR_DLL_NOT_FOUND;
             }
 
             if (!File.Exists(Path.Combine(Environment.GetEnvironmentVariable("SystemRoot"), this.IniFile)))
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_INI_FILE_NOT_FOUND);
+                return this.lastError = RP1210ErrorCodes.API_INI_FILE_NOT_FOUND;
             }
 
             // An empty device list means GetConfigs failed or Close has run.
             if (this.supportedDevices.Count == 0)
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_FUNCTIONS_NOT_INITIALIZED);
+                return this.lastError = RP1210ErrorCodes.API_FUNCTIONS_NOT_INITIALIZED;
             }
 
             // Attempt to access the API implementation DLL
@@ -995,7 +995,7 @@ namespace Dorvodor.Rp1210Api
                 // Only RP1210B requires RP1210_ReadDetailedVersion. For A and C, a missing export
                 // leaves the delegate null and the wrapper reports INVALID_FUNCTION_POINTER_NULL.
                 this.Close();
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.APT_RP1210B_DETAILED_VERSION_NOT_SUPPORTED);
+                return this.lastError = RP1210ErrorCodes.APT_RP1210B_DETAILED_VERSION_NOT_SUPPORTED;
             }
 
             if (GetPrivateProfileString("VendorInformation", "TimeStampWeight", "1", strbBuffer, (uint)strbBuffer.Capacity, this.IniFile) > 0)
@@ -1151,12 +1151,12 @@ namespace Dorvodor.Rp1210Api
             // a missing file.
             if (VendorAPI.GetPrivateProfileString("VendorInformation", "Devices", string.Empty, strbBuffer, (uint)strbBuffer.Capacity, this.IniFile) == 0)
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_INI_FILE_NOT_FOUND);
+                return this.lastError = RP1210ErrorCodes.API_INI_FILE_NOT_FOUND;
             }
 
             if (strbBuffer.Length == 0)
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_NO_DEVICES_SUPPORTED);
+                return this.lastError = RP1210ErrorCodes.API_NO_DEVICES_SUPPORTED;
             }
 
             // "1,2,3" splits into three ids. An empty entry, such as one left by a trailing comma,
@@ -1181,12 +1181,12 @@ namespace Dorvodor.Rp1210Api
 
             if (VendorAPI.GetPrivateProfileString("VendorInformation", "Protocols", string.Empty, strbBuffer, (uint)strbBuffer.Capacity, this.IniFile) == 0)
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_INI_FILE_NOT_FOUND);
+                return this.lastError = RP1210ErrorCodes.API_INI_FILE_NOT_FOUND;
             }
 
             if (strbBuffer.Length == 0)
             {
-                return (RP1210ErrorCodes)(this.lastError = RP1210ErrorCodes.API_NO_PROTOCOLS_SUPPORTED);
+                return this.lastError = RP1210ErrorCodes.API_NO_PROTOCOLS_SUPPORTED;
             }
 
             string[] protocolIDList = strbBuffer.ToString().Split(',');
@@ -1514,7 +1514,7 @@ namespace Dorvodor.Rp1210Api
                 double clockTicksPerMillisecond = this.timeStampWeight / 1000.0d;
 
                 // Chop off the fraction by type casting it to a uint.
-                uint oddAdjTimeStamp = (uint)((uint)rawValue * clockTicksPerMillisecond);
+                uint oddAdjTimeStamp = (uint)(rawValue * clockTicksPerMillisecond);
 
                 // number of hours is messages total elapsed time divided by the number of
                 // milliseconds in an hour.
