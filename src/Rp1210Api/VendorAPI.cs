@@ -1514,23 +1514,23 @@ namespace Dorvodor.Rp1210Api
                 double clockTicksPerMillisecond = this.timeStampWeight / 1000.0d;
 
                 // Chop off the fraction by type casting it to a uint.
-                uint oddAdjTimeStamp = (uint)(rawValue * clockTicksPerMillisecond);
+                uint elapsedMilliseconds = (uint)(rawValue * clockTicksPerMillisecond);
 
                 // number of hours is messages total elapsed time divided by the number of
                 // milliseconds in an hour.
-                ushort hours = (ushort)(oddAdjTimeStamp / (1000 * 60 * 60));
+                ushort hours = (ushort)(elapsedMilliseconds / (1000 * 60 * 60));
 
                 // the remainder of the messages elapsed time divided by the number of milliseconds
                 // in a minute wiill give us the number of whole minutes the message is in.
-                ushort minutes = (ushort)((oddAdjTimeStamp / (1000 * 60)) % 60);
+                ushort minutes = (ushort)((elapsedMilliseconds / (1000 * 60)) % 60);
 
                 // take the remainder of the messages elapsed time divided by the number of milliseconds
                 // in an second wiill give us the number of whole seconds the message is in.
-                ushort seconds = (ushort)((oddAdjTimeStamp / 1000) % 60);
+                ushort seconds = (ushort)((elapsedMilliseconds / 1000) % 60);
 
                 // finally the reminder of the number divided by 1000 will give the remaining milliseconds
                 // that cannot be broken up into a minute or hour.
-                ushort milliseconds = (ushort)(oddAdjTimeStamp % 1000);
+                ushort milliseconds = (ushort)(elapsedMilliseconds % 1000);
 
                 // Hours are not wrapped at 24, and PadLeft never truncates, so 100 or more hours
                 // print as three digits.
@@ -1541,7 +1541,7 @@ namespace Dorvodor.Rp1210Api
                 
                 // This digit follows the parity of the whole millisecond count: "5" when it is odd
                 // and "0" when it is even. It is not taken from any part of a millisecond.
-                string hundredMicrosecondTick = ((oddAdjTimeStamp & 1) > 0) ? "5" : "0"; // Bit bang of LSB is in the 100us.
+                string hundredMicrosecondTick = ((elapsedMilliseconds & 1) > 0) ? "5" : "0"; // Bit bang of LSB is in the 100us.
                 
                 // Pad the values and format.
                 strTemp.Append(
@@ -1827,12 +1827,12 @@ namespace Dorvodor.Rp1210Api
             }
 
             // The driver is given the array's own length; sBufferSize is not used.
-            short syAPIMessageLength = (short)byAPIMessage.Length;
+            short sAPIMessageLength = (short)byAPIMessage.Length;
 
-            short sBytesRead = this.rp1210_ReadMessage(sClientID, byAPIMessage, syAPIMessageLength, sBlockOnRead);
+            short sBytesRead = this.rp1210_ReadMessage(sClientID, byAPIMessage, sAPIMessageLength, sBlockOnRead);
 
             // Check the length of the returned array.
-            if ((short)byAPIMessage.Length != syAPIMessageLength)
+            if ((short)byAPIMessage.Length != sAPIMessageLength)
             {
                 // This should not happen.  We should have either gotten an exception or the full buffer back.
                 // Still it would be a good idea to throw some sort of exception if we got back an array of an unexpeceted size.
@@ -2055,7 +2055,7 @@ namespace Dorvodor.Rp1210Api
 
             short separatorIndex = 0;
             short msgBufferIndex = 0;
-            string strbTemp = string.Empty;
+            string strByte = string.Empty;
 
             // The string length is an upper bound on the byte count, since each byte takes at
             // least one character plus a space. The unused tail is never sent, because
@@ -2069,7 +2069,7 @@ namespace Dorvodor.Rp1210Api
                 separatorIndex = (short)strClientMessage.IndexOf(" ");
                 if (separatorIndex > -1)
                 {
-                    strbTemp = strClientMessage.Substring(0, separatorIndex);
+                    strByte = strClientMessage.Substring(0, separatorIndex);
 
                     // chop off the first number in the message string and go to the next.
                     strClientMessage = strClientMessage.Substring(separatorIndex + 1, strClientMessage.Length - (separatorIndex + 1));
@@ -2078,7 +2078,7 @@ namespace Dorvodor.Rp1210Api
                     if (bHex)
                     {
                         // Only parse a string representing a hex byte value [0-FF]
-                        if (strbTemp.Length > 2)
+                        if (strByte.Length > 2)
                         {
                             // Return unable to send the messsage due to invalid parameter.
                             return (short)(this.lastError = RP1210ErrorCodes.SEND_COMMAND_MESSAGE_NOT_SENT);
@@ -2087,7 +2087,7 @@ namespace Dorvodor.Rp1210Api
                     else
                     {
                         // Only parse a string representing a decimal byte value [0-255]
-                        if (strbTemp.Length > 3)
+                        if (strByte.Length > 3)
                         {
                             // Return unable to send the messsage due to invalid parameter.
                             return (short)(this.lastError = RP1210ErrorCodes.SEND_COMMAND_MESSAGE_NOT_SENT);
@@ -2099,7 +2099,7 @@ namespace Dorvodor.Rp1210Api
                         // For example, "0A FF 1" in hex becomes the bytes 0x0A, 0xFF and 0x01 with
                         // a count of 3. "256" in decimal passes the length check but overflows
                         // here.
-                        byTxMsg[msgBufferIndex] = byte.Parse(strbTemp, numStyle);
+                        byTxMsg[msgBufferIndex] = byte.Parse(strByte, numStyle);
                     }
                     catch
                     {
